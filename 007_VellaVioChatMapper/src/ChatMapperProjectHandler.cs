@@ -9,6 +9,9 @@ namespace VellaVio.ChatMapper
 	/// </summary>
 	public static partial class ChatMapperProjectHandler
 	{
+		public const string ProjectExtension = ".cmp";
+		public const string PackageExtension = ".cmpkg";
+
 		public static Project Project { get; set; }
 
 		public static Asset SelectedActor { get; set; }

@@ -46,7 +46,7 @@ namespace VellaVio.ChatMapper
 		public string Filename { get; set; }
 
 		[XmlIgnore]
-		public string FilenameShort { get { return Path.GetFileName(Filename); } }
+		public string FilenameShort { get { return string.IsNullOrEmpty(Filename) ? "Untitled" + ChatMapperProjectHandler.ProjectExtension : Path.GetFileName(Filename); } }
 
 		/// <summary>
 		/// The languages the project's dialogue is written in, the dialogue text's own first.

@@ -1,0 +1,17 @@
+namespace VellaVio.ChatMapper.Enums
+{
+	public enum LicenceType
+	{
+		Invalid,
+		Standard,
+		Pro
+	}
+
+	public enum WindowLayouts
+	{
+		Default,
+		Vertical,
+		Split,
+		User
+	}
+}
