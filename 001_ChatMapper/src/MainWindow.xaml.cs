@@ -28,7 +28,6 @@ using VellaVio.Utilities;
 using VellaVio.ChatMapper;
 using VellaVio.ChatMapper.Controls;
 using VellaVio.ChatMapper.Enums;
-using VellaVio.ChatMapper.Exporters;
 using VellaVio.ChatMapper.Interfaces;
 using VellaVio.ChatMapper.PackageSystem;
 using VellaVio.ChatMapper.Util;
@@ -66,6 +65,38 @@ namespace Chat_Mapper
 		public void Dispose()
 		{
 			Dispose(true);
+		}
+
+		/// <summary>
+		/// An actor, item or location dropped on a field of its type sets it; a clip adds its path
+		/// to a file list; a user variable puts its tag into the text box it was dropped on.
+		/// </summary>
+		private void DragDropHelper_ItemDropped(object sender, DragDropEventArgs e)
+		{
+			DependencyObject element = e.Target;
+			while (element != null && !(element is FrameworkElement && ((FrameworkElement) element).DataContext is AssetField))
+				element = System.Windows.Media.VisualTreeHelper.GetParent(element);
+			if (element == null) return;
+			var field = (AssetField) ((FrameworkElement) element).DataContext;
+			if (e.Item is VideoClipListItem && field.Type == AssetFieldTypes.Files)
+			{
+				var clip = (VideoClipListItem) e.Item;
+				var files = field.Files;
+				files.Add(FileHelper.GetRelativePath(ChatMapperProjectHandler.Project.Filename, clip.FileName) + (clip.MarkerIndex == String.Empty ? String.Empty : "&marker=" + clip.MarkerIndex));
+				field.Files = files;
+			}
+			else if (e.Source == UserVariableList)
+			{
+				DependencyObject textBox = e.Target;
+				while (textBox != null && !(textBox is TextBox)) textBox = System.Windows.Media.VisualTreeHelper.GetParent(textBox);
+				if (textBox == null) return;
+				GeneralUtils.TextBoxReplaceSelection((TextBox) textBox, "[var=" + e.Item + "]");
+			}
+			else if ((e.Source == ActorList && field.Type == AssetFieldTypes.Actor) || (e.Source == ItemList && field.Type == AssetFieldTypes.Item)
+			         || (e.Source == LocationList && field.Type == AssetFieldTypes.Location))
+				field.SValue = ((Asset) e.Item).ID.ToString();
+			else return;
+			ChatMapperProjectHandler.IsDirty = true;
 		}
 		
 		/// <summary>
@@ -711,7 +742,7 @@ namespace Chat_Mapper
 			if (WindowState == WindowState.Normal) Settings.Default.MainWindowSize = new System.Drawing.Size((int)Width, (int)Height);
 			else Settings.Default.MainWindowSize = new System.Drawing.Size((int)RestoreBounds.Width, (int)RestoreBounds.Height);
 			Settings.Default.RecentProjects = ChatMapperProjectHandler.RecentProjects;
-			Settings.Save();
+			Settings.Default.Save();
 
 			SaveLayout();
 		}
@@ -756,8 +787,8 @@ namespace Chat_Mapper
 									if (dialogNode.IsRoot) dialogNode.Conversation.NodeColor = NodeColors.Green;
 									break;
 								case "blue":
-									dialogNode.NodeColor = NodeColors.Blue;
-									if (dialogNode.IsRoot) dialogNode.Conversation.NodeColor = NodeColors.Blue;
+									dialogNode.NodeColor = NodeColors.DarkBlue;
+									if (dialogNode.IsRoot) dialogNode.Conversation.NodeColor = NodeColors.DarkBlue;
 									break;
 								case "purple":
 									dialogNode.NodeColor = NodeColors.Purple;
