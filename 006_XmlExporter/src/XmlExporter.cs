@@ -65,8 +65,9 @@ namespace XmlExporter
 		{
 			target = null;
 			var window = new MainWindow {Owner = Application.Current.MainWindow};
-			option = window.ShowDialog() == true ? window.XmlExportOption : XmlExportOptions.All;
-			if (window.DialogResult != true) return false;
+			option = XmlExportOptions.All;
+			if (window.ShowDialog() != true) return false;
+			option = window.XmlExportOption;
 			var dialog = new SaveFileDialog {Filter = "XML files (*.xml)|*.xml", FileName = API.ProjectTitle + ".xml"};
 			if (dialog.ShowDialog() != true) return false;
 			target = dialog.FileName;
