@@ -82,6 +82,7 @@ namespace ChatMapper.Tests
             var project = Path.Combine(_folder, "quest", "quest.cmp");
             Assert.Equal(Path.Combine("clips", "a b.mp4"), FileHelper.GetRelativePath(project, Path.Combine(_folder, "quest", "clips", "a b.mp4")));
             Assert.Equal(Path.Combine("..", "x.png"), FileHelper.GetRelativePath(project, Path.Combine(_folder, "x.png")));
+            Assert.Equal(Path.Combine(_folder, "x.png"), FileHelper.GetRelativePath(null, Path.Combine(_folder, "x.png")));
         }
 
         [Fact]

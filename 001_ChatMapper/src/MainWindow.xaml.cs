@@ -68,8 +68,8 @@ namespace Chat_Mapper
 		}
 
 		/// <summary>
-		/// An actor, item or location dropped on a field of its type sets it; a clip adds its path
-		/// to a file list; a user variable puts its tag into the text box it was dropped on.
+		/// An actor, item or location dropped on a field of its type sets it; a clip sets a node's
+		/// VideoFile; a user variable puts its tag into the text box it was dropped on.
 		/// </summary>
 		private void DragDropHelper_ItemDropped(object sender, DragDropEventArgs e)
 		{
@@ -78,12 +78,10 @@ namespace Chat_Mapper
 				element = System.Windows.Media.VisualTreeHelper.GetParent(element);
 			if (element == null) return;
 			var field = (AssetField) ((FrameworkElement) element).DataContext;
-			if (e.Item is VideoClipListItem && field.Type == AssetFieldTypes.Files)
+			if (e.Item is VideoClipListItem && field.Title == DialogFields.VideoFile.ToString())
 			{
 				var clip = (VideoClipListItem) e.Item;
-				var files = field.Files;
-				files.Add(FileHelper.GetRelativePath(ChatMapperProjectHandler.Project.Filename, clip.FileName) + (clip.MarkerIndex == String.Empty ? String.Empty : "&marker=" + clip.MarkerIndex));
-				field.Files = files;
+				field.SValue = FileHelper.GetRelativePath(ChatMapperProjectHandler.Project.Filename, clip.FileName) + (clip.MarkerIndex == String.Empty ? String.Empty : "&marker=" + clip.MarkerIndex);
 			}
 			else if (e.Source == UserVariableList)
 			{

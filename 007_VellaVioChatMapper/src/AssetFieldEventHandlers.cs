@@ -40,8 +40,7 @@ namespace VellaVio.ChatMapper
 
 		private static string StoredPath(string file)
 		{
-			var project = ChatMapperProjectHandler.ProjectFilename;
-			return string.IsNullOrEmpty(project) ? file : FileHelper.GetRelativePath(project, file);
+			return FileHelper.GetRelativePath(ChatMapperProjectHandler.ProjectFilename, file);
 		}
 
 		/// <summary>

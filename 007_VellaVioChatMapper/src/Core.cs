@@ -139,7 +139,7 @@ namespace VellaVio.ChatMapper
 		public static void PlayVideo(MediaElement player, string path, bool muted)
 		{
 			var parts = path.Split(new[] {"&marker="}, StringSplitOptions.None);
-			var file = Path.Combine(Path.GetDirectoryName(ChatMapperProjectHandler.Project.Filename), parts[0]);
+			var file = Path.Combine(Path.GetDirectoryName(ChatMapperProjectHandler.Project.Filename) ?? String.Empty, parts[0]);
 			_seekTo = null;
 			if (parts.Length > 1)
 			{

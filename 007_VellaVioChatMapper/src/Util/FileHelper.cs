@@ -22,11 +22,12 @@ namespace VellaVio.ChatMapper.Util
 		}
 
 		/// <summary>
-		/// The path of file relative to the folder of fromFile; a file on another drive keeps its
-		/// full path.
+		/// The path of file relative to the folder of fromFile; a file on another drive, or with no
+		/// fromFile (a project not saved yet), keeps its full path.
 		/// </summary>
 		public static string GetRelativePath(string fromFile, string file)
 		{
+			if (string.IsNullOrEmpty(fromFile)) return file;
 			var folder = new Uri(Path.GetFullPath(Path.GetDirectoryName(Path.GetFullPath(fromFile))) + Path.DirectorySeparatorChar);
 			var relative = Uri.UnescapeDataString(folder.MakeRelativeUri(new Uri(Path.GetFullPath(file))).ToString());
 			return relative.Replace('/', Path.DirectorySeparatorChar);
