@@ -73,11 +73,8 @@ namespace Chat_Mapper
 		/// </summary>
 		private void DragDropHelper_ItemDropped(object sender, DragDropEventArgs e)
 		{
-			DependencyObject element = e.Target;
-			while (element != null && !(element is FrameworkElement && ((FrameworkElement) element).DataContext is AssetField))
-				element = System.Windows.Media.VisualTreeHelper.GetParent(element);
-			if (element == null) return;
-			var field = (AssetField) ((FrameworkElement) element).DataContext;
+			var field = AssetFieldEventHandlers.FindField(e.Target);
+			if (field == null) return;
 			if (e.Item is VideoClipListItem && field.Title == DialogFields.VideoFile.ToString())
 			{
 				var clip = (VideoClipListItem) e.Item;

@@ -97,7 +97,7 @@ namespace XmlExporter
 				var value = f.GetValue();
 				var files = value as IEnumerable<string>;
 				return new XElement("Field", new XAttribute("Title", f.Title), new XAttribute("Type", f.Type),
-					value is string || files == null ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Join("|", files));
+					files == null ? Convert.ToString(value, CultureInfo.InvariantCulture) : string.Join("|", files));
 			});
 		}
 	}

@@ -18,7 +18,7 @@ namespace VellaVio.ChatMapper
 		/// <summary>
 		/// The field an element of the property editor belongs to.
 		/// </summary>
-		private static AssetField FindField(DependencyObject element)
+		public static AssetField FindField(DependencyObject element)
 		{
 			while (element != null && !(element is FrameworkElement && ((FrameworkElement) element).DataContext is AssetField))
 				element = VisualTreeHelper.GetParent(element);
