@@ -62,7 +62,7 @@ namespace ChatMapper.Tests
             Assert.Null(API.FindConversationByID(9));
             Assert.Null(API.FindDialogNodeByID(1, 9));
             Assert.Null(API.FindAssetByName(AssetTypes.Actor, "Nobody"));
-            Assert.Throws<NullReferenceException>(() => API.FindDialogNodeByID(9, 1));
+            Assert.Null(API.FindDialogNodeByID(9, 1));
         }
     }
 }

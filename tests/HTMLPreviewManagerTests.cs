@@ -66,6 +66,7 @@ namespace ChatMapper.Tests
 
         [Theory]
         [InlineData("a.htm", "text/html")]
+        [InlineData("a.css", "text/css")]
         [InlineData("a.png", "image/png")]
         [InlineData("a.jpg", "image/jpeg")]
         [InlineData("a.tif", "image/tiff")]

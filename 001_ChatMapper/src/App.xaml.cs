@@ -247,7 +247,7 @@ namespace Chat_Mapper
 			{
 				log.Error(ex.ToString());
 			}
-			return Assembly.GetExecutingAssembly();
+			return null;
 		}
 
 		void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)

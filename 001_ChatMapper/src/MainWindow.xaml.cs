@@ -225,12 +225,12 @@ namespace Chat_Mapper
 			 // Init Code Templates:
 			try {
 				var serializer = new XmlSerializer(typeof (CodeTemplates));
-				TextReader textReader = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + @"\CodeTemplates.xml");
-				var codeTemplates = (CodeTemplates) serializer.Deserialize(textReader);
-				textReader.Close();
+				CodeTemplates codeTemplates;
+				using (TextReader textReader = new StreamReader(AppDomain.CurrentDomain.BaseDirectory + @"\CodeTemplates.xml"))
+					codeTemplates = (CodeTemplates) serializer.Deserialize(textReader);
 
 				// First: add a disabled item as title
-				var conditionsItem = new MenuItem {Header = "Conditions", Tag = "SEPARATOR"};
+				var conditionsItem = new MenuItem {Header = "Conditions", Tag = "SEPARATOR", IsEnabled = false};
 				conditionsItem.Click += ContextMenuConditions_Click;
 				ContextMenuConditions.Items.Add(conditionsItem);
 
@@ -444,9 +444,10 @@ namespace Chat_Mapper
 					}
 					else
 					{
-						var clip = new VideoClipListItem();
+						var clip = new VideoClipListItem {Time = String.Empty};
 						try {
 							var mItem = new MediaItem(file);
+							clip.Time = mItem.PlaybackDuration.ToString();
 							// Without markers the thumbnail comes from the middle of the clip, so
 							// a 10-minute clip gives a frame at 5:00. Integer tick division rounds
 							// down.
@@ -457,7 +458,6 @@ namespace Chat_Mapper
 						}
 						clip.FileName = file;
 						clip.Title = file;
-						clip.Time = VideoPlayer.NaturalDuration.ToString();
 						clip.MarkerIndex = String.Empty;
 						((BackgroundWorker) sender).ReportProgress(0, clip);
 					}
@@ -495,7 +495,7 @@ namespace Chat_Mapper
 							((BackgroundWorker) sender).ReportProgress(0, clip);
 						}
 					} catch {
-						var clip = new VideoClipListItem {Bitmap = null, FileName = file, Title = file, Time = VideoPlayer.NaturalDuration.ToString(), MarkerIndex = String.Empty};
+						var clip = new VideoClipListItem {Bitmap = null, FileName = file, Title = file, Time = String.Empty, MarkerIndex = String.Empty};
 						((BackgroundWorker) sender).ReportProgress(0, clip);
 					}
 				}
@@ -520,10 +520,9 @@ namespace Chat_Mapper
 
 		private void ContextMenuConditions_Click(object sender, RoutedEventArgs e)
 		{
-			// Only an item whose header is exactly "Conditions" has its "<%ID%>" tokens replaced
-			// with the ID of the selected dialog node, so this path needs a selected node. All
-			// other templates are inserted verbatim.
-			if (((MenuItem) sender).Header.ToString() == @"Conditions")
+			// With a dialog node selected, a template's "<%ID%>" tokens are replaced with its ID.
+			// Without one, templates are inserted verbatim.
+			if (ChatMapperProjectHandler.SelectedDialog != null)
 			{
 				var id = ((Asset) ChatMapperProjectHandler.SelectedDialog).ID;
 				GeneralUtils.TextBoxReplaceSelection(TextBoxConditions, ((MenuItem)sender).Tag.ToString().Replace("<%ID%>", id.ToString()));
@@ -1180,7 +1179,7 @@ namespace Chat_Mapper
 				                    		              "d) Inside the markers file, enter the marker timecode in hh:mm:ss:msmsms format \n" +
 				                    		              "followed by markers title or comments, at least one per line, as much markers you need.",
 				                    		UseDescriptionForTitle = true,
-				                    		SelectedPath = string.IsNullOrEmpty(TextBoxVideoDir.Text) ? ChatMapperProjectHandler.Project.Filename : TextBoxVideoDir.Text
+				                    		SelectedPath = string.IsNullOrEmpty(TextBoxVideoDir.Text) ? ChatMapperProjectHandler.Project?.Filename : TextBoxVideoDir.Text
 				                    	};
 				if (pickDirectory.ShowDialog(this) == true)
 				{

@@ -113,9 +113,8 @@ namespace ChatMapperAPI
 		/// </summary>
 		public static IDialogNode FindDialogNodeByID (int convoID, int dialogID)
 		{
-			// Both lookups chain with no check between them, so if the conversation id is not
-			// found the call on DialogNodes runs against whatever Find returned for a missing id.
-			return ChatMapperProjectHandler.Project.Assets.Conversations.Find(convoID).DialogNodes.Find(dialogID);
+			// A conversation id that is not in the project gives null.
+			return ChatMapperProjectHandler.Project.Assets.Conversations.Find(convoID)?.DialogNodes.Find(dialogID);
 		}
 		
 		

@@ -51,6 +51,12 @@ namespace HTMLPreviewManager
                             {
                                 HandleRequest(ctx);
                             }
+                            catch(IOException e2) when (e2 is FileNotFoundException || e2 is DirectoryNotFoundException)
+                            {
+                                // Thrown when the file is opened, before anything is sent.
+                                Console.WriteLine(e2.Message);
+                                ctx.Response.StatusCode = 404;
+                            }
                             catch(Exception e2)
                             {
                                 Console.WriteLine(e2.Message);
@@ -164,6 +170,8 @@ namespace HTMLPreviewManager
                 case ".htm":
                 case ".html":
                     return "text/html";
+                case ".css":
+                    return "text/css";
 
                 case ".bmp":
                 case ".jpeg":
