@@ -209,7 +209,7 @@ namespace Chat_Mapper
 			// take effect.
 			ChatMapperProjectHandler.TreeLayout = treeLayout;
 			treeLayout.Anchoring = Anchoring.Keep;
-			treeLayout.Direction = (Settings.Default.TreeLayoutVertical == true)
+			treeLayout.Direction = Settings.Default.TreeLayoutVertical
 					? TreeLayoutDirections.TopToBottom
 					: TreeLayoutDirections.LeftToRight;
 			treeLayout.Type = TreeLayoutType.Complex;
@@ -425,8 +425,7 @@ namespace Chat_Mapper
 								// The frame is taken 100 ms after the marker, so a marker at
 								// 00:00:05 shows the frame at 00:00:05.1. The 100 by 100 size
 								// matches the Image in the clip template.
-								System.Drawing.Bitmap bitmap = mItem.MainMediaFile.GetThumbnail(marker.Time + TimeSpan.FromMilliseconds(100), new System.Drawing.Size(100, 100));
-								clip.Bitmap = bitmap;
+								clip.Bitmap = mItem.MainMediaFile.GetThumbnail(marker.Time + TimeSpan.FromMilliseconds(100), new System.Drawing.Size(100, 100));
 							} catch {
 								// A null Bitmap makes ProgressChanged show the missing-video
 								// thumbnail and the warning icon.
@@ -451,8 +450,7 @@ namespace Chat_Mapper
 							// Without markers the thumbnail comes from the middle of the clip, so
 							// a 10-minute clip gives a frame at 5:00. Integer tick division rounds
 							// down.
-							System.Drawing.Bitmap bitmap = mItem.MainMediaFile.GetThumbnail(TimeSpan.FromTicks(mItem.PlaybackDuration.Ticks / 2), new System.Drawing.Size(100, 100));
-							clip.Bitmap = bitmap;
+							clip.Bitmap = mItem.MainMediaFile.GetThumbnail(TimeSpan.FromTicks(mItem.PlaybackDuration.Ticks / 2), new System.Drawing.Size(100, 100));
 						} catch {
 							clip.Bitmap = null; // Not thumbnailable. Maybe the file is corrupted?
 						}
@@ -475,8 +473,7 @@ namespace Chat_Mapper
 								var clip = new VideoClipListItem();
 								// Embedded markers are thumbnailed at their exact time, without
 								// the 100 ms offset used for sidecar markers.
-								System.Drawing.Bitmap bitmap = item.MainMediaFile.GetThumbnail(marker.Time, new System.Drawing.Size(100, 100));
-								clip.Bitmap = bitmap;
+								clip.Bitmap = item.MainMediaFile.GetThumbnail(marker.Time, new System.Drawing.Size(100, 100));
 								clip.FileName = file;
 								clip.Title = marker.Value;
 								clip.Time = marker.Time.ToString();
@@ -486,8 +483,7 @@ namespace Chat_Mapper
 							}
 						} else { // No markers, thumb at 0... may be useful to know which clips have none anyway.
 							var clip = new VideoClipListItem();
-							System.Drawing.Bitmap bitmap = item.MainMediaFile.GetThumbnail(TimeSpan.Zero, new System.Drawing.Size(100, 100));
-							clip.Bitmap = bitmap;
+							clip.Bitmap = item.MainMediaFile.GetThumbnail(TimeSpan.Zero, new System.Drawing.Size(100, 100));
 							clip.FileName = file;
 							clip.Title = item.Name;
 							clip.Time = item.PlaybackDuration.ToString();
@@ -524,7 +520,7 @@ namespace Chat_Mapper
 			// Without one, templates are inserted verbatim.
 			if (ChatMapperProjectHandler.SelectedDialog != null)
 			{
-				var id = ((Asset) ChatMapperProjectHandler.SelectedDialog).ID;
+				var id = ChatMapperProjectHandler.SelectedDialog.ID;
 				GeneralUtils.TextBoxReplaceSelection(TextBoxConditions, ((MenuItem)sender).Tag.ToString().Replace("<%ID%>", id.ToString()));
 			}
 			else
@@ -751,7 +747,7 @@ namespace Chat_Mapper
 		{
 			// The active document's Tag holds its Diagram. Only nodes whose Tag is a DialogNode
 			// are recoloured, and a root node also passes its colour to its conversation.
-			if (dockSite.HasDocuments && ((Diagram) dockSite.LastActiveDocument.Tag) != null)
+			if (dockSite.HasDocuments && dockSite.LastActiveDocument.Tag != null)
 			{
 				var diagram = (Diagram) dockSite.LastActiveDocument.Tag;
 
@@ -803,27 +799,27 @@ namespace Chat_Mapper
 
 		private void MenuViewShowOverview_Click(object sender, RoutedEventArgs e)
 		{
-			((DockingWindow)ToolWindowOverview).Open();
+			ToolWindowOverview.Open();
 		}
 
 		private void MenuViewShowFileBrowser_Click(object sender, RoutedEventArgs e)
 		{
-			((DockingWindow)ToolWindowFileBrowser).Open();
+			ToolWindowFileBrowser.Open();
 		}
 
 		private void MenuViewShowReviewerTools_Click(object sender, RoutedEventArgs e)
 		{
-            ((DockingWindow)ToolWindowReviewer).Open();
+            ToolWindowReviewer.Open();
 		}
 
 		private void MenuViewShowNotesList_Click(object sender, RoutedEventArgs e)
 		{
-			((DockingWindow)ToolWindowNotesList).Open();
+			ToolWindowNotesList.Open();
 		}
 		
 		private void MenuViewShowVideoBrowser_Click(object sender, RoutedEventArgs e)
 		{
-			((DockingWindow)ToolWindowVideoBrowser).Open();
+			ToolWindowVideoBrowser.Open();
 		}
 		
 		public void MenuExporter_Click(object sender, RoutedEventArgs e)
@@ -932,7 +928,7 @@ namespace Chat_Mapper
 		/// Shared by all five filter boxes, with the Tag picking the list. Typing while no project
 		/// is open filters nothing.
 		/// </summary>
-		private void TextBoxFilterActor_TextChanged(object sender, TextChangedEventArgs e)
+		private void TextBoxFilter_TextChanged(object sender, TextChangedEventArgs e)
 		{
 			if (ChatMapperProjectHandler.Project != null)
 			{
@@ -1005,7 +1001,7 @@ namespace Chat_Mapper
 		{
 			// Gives the active diagram keyboard focus on any mouse press inside the document host.
 			if (dockSite.LastActiveDocument != null)
-				if (((Diagram) dockSite.LastActiveDocument.Tag) != null)
+				if (dockSite.LastActiveDocument.Tag != null)
 					((Diagram) dockSite.LastActiveDocument.Tag).Focus();
 		}
 
@@ -1207,16 +1203,15 @@ namespace Chat_Mapper
 				var selected = (VideoClipListItem) ListBoxVideoClips.SelectedItems[0];
 				// The marker index is appended after the project-relative path, so the third
 				// marker of "clips\a_deploy.mp4" plays as "clips\a_deploy.mp4&marker=2".
-				if (selected.MarkerIndex != String.Empty) markerIndex = @"&marker=" + ((VideoClipListItem) ListBoxVideoClips.SelectedItems[0]).MarkerIndex;
-				Core.PlayVideo(VideoPlayer, FileHelper.GetRelativePath(ChatMapperProjectHandler.Project.Filename, ((VideoClipListItem)ListBoxVideoClips.SelectedItems[0]).FileName) + markerIndex, false);
+				if (selected.MarkerIndex != String.Empty) markerIndex = @"&marker=" + selected.MarkerIndex;
+				Core.PlayVideo(VideoPlayer, FileHelper.GetRelativePath(ChatMapperProjectHandler.Project.Filename, selected.FileName) + markerIndex, false);
 			}
 		}
 
 		private void ComboBoxLocalization_SourceUpdated(object sender, DataTransferEventArgs e)
 		{
 			// Changing the localization refreshes every dialog node in every conversation.
-			foreach (Asset asset in ChatMapperProjectHandler.Project.Assets.Conversations) {
-				var item = (Conversation) asset;
+			foreach (Conversation item in ChatMapperProjectHandler.Project.Assets.Conversations) {
 				foreach (DialogNode node in item.DialogNodes) {
 					node.UpdateActiveLocalization();
 				}

@@ -125,12 +125,11 @@ namespace ChatMapperAPI
 		{
 			switch(assetType)
 			{
-				// The 0 passed ahead of the name is the same for every type; an unknown type
-				// searches actors by name.
-				case AssetTypes.Actor: default: return ChatMapperProjectHandler.Project.Assets.Actors.Find(0,name);
-				case AssetTypes.Location: return ChatMapperProjectHandler.Project.Assets.Locations.Find(0,name);
-				case AssetTypes.Item: return ChatMapperProjectHandler.Project.Assets.Items.Find(0,name);
-				case AssetTypes.UserVariable: return ChatMapperProjectHandler.Project.Assets.UserVariables.Find(0,name);
+				// Every type searches its Name field; an unknown type searches actors by name.
+				case AssetTypes.Actor: default: return ChatMapperProjectHandler.Project.Assets.Actors.Find((int) ActorFields.Name, name);
+				case AssetTypes.Location: return ChatMapperProjectHandler.Project.Assets.Locations.Find((int) LocationFields.Name, name);
+				case AssetTypes.Item: return ChatMapperProjectHandler.Project.Assets.Items.Find((int) ItemFields.Name, name);
+				case AssetTypes.UserVariable: return ChatMapperProjectHandler.Project.Assets.UserVariables.Find((int) UserVariableFields.Name, name);
 			}
 		}
 

@@ -141,15 +141,12 @@ namespace HTMLPreviewManager
         {
 
             FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
-            string s = "";
             BinaryReader br = new BinaryReader(fs);
             // The buffer is sized to the whole file, so the first read normally fills it; a
             // zero-length file yields an empty array.
             byte[] bArr = new byte[fs.Length];
-            int bread;
-            while ((bread = br.Read(bArr, 0, bArr.Length)) != 0)
+            while (br.Read(bArr, 0, bArr.Length) != 0)
             {
-                s += System.Text.Encoding.ASCII.GetString(bArr, 0, bread);
             }
             br.Close();
             fs.Close();
@@ -220,8 +217,7 @@ namespace HTMLPreviewManager
             IPEndPoint[] tcpConnInfoArray = ipGlobalProperties.GetActiveTcpListeners();
 
             // True means some listener already holds the port.
-            bool isAvailable = tcpConnInfoArray.Any(tcp => tcp.Port == port);
-            return isAvailable;
+            return tcpConnInfoArray.Any(tcp => tcp.Port == port);
         }
     }
 }

@@ -24,19 +24,17 @@ namespace WordCountPlugin
                 string s = "Word Counts by Conversation:\n\n";
                 int total = 0;
 
-                foreach (Asset item in ChatMapperProjectHandler.Project.Assets.Conversations)
+                foreach (Conversation c in ChatMapperProjectHandler.Project.Assets.Conversations)
                 {
-                    var c = (Conversation)item;
                     int convoTotal = 0;
 
-                    foreach ( Asset node in c.DialogNodes)
+                    foreach (DialogNode dNode in c.DialogNodes)
                     {
-                        var dNode = (DialogNode)node;
                         convoTotal += CountWords(dNode.ActiveLocalizedText);
                     }
 
                     s += "    " + string.Format("{0:n0}", convoTotal) + 
-                        "\tConvo " + c.ID + ": " + c.Fields[0].SValue + "\n";
+                        "\tConvo " + c.ID + ": " + c.Fields[(int) ConversationFields.Title].SValue + "\n";
                     total += convoTotal;
                     
                 }

@@ -37,7 +37,7 @@ namespace XmlExporter
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ButtonOK_Click(object sender, RoutedEventArgs e)
         {
             // Only valid when shown through ShowDialog; tells the caller the choice was confirmed.
             DialogResult = true;
